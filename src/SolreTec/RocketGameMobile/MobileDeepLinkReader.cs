@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace SolreTec.RocketGameMobile
+{
+   public class MobileDeepLinkReader : MonoBehaviour
+   {
+      /// <summary>
+      /// Inspector value; scene data overrides this default.
+      /// </summary>
+      [SerializeField] private long _setDebugReferId = 1234567890123456;
+   }
+}

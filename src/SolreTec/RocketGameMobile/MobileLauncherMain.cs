@@ -1,0 +1,22 @@
+using org.ElvoMex.Core;
+using org.ElvoMex.Tools;
+using SolreTec.Common.Game.Launcher;
+using SolreTec.Common.GameComponents.Launcher.Tutorial;
+using UnityEngine;
+
+namespace SolreTec.RocketGameMobile
+{
+	public class MobileLauncherMain : MonoBehaviourTool
+	{
+		public MobileLauncherMain()
+		{
+			// Opens Mobile_Lobby after the 3-second delay registered here.
+			AddOne(LoadLobby, 3f);
+		}
+
+		private void LoadLobby()
+		{
+			SceneLogger.ChangeScene("Mobile_Lobby");
+		}
+	}
+}
