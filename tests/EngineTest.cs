@@ -1,6 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
+using Host;
+using org.ElvoMex.Core.Model;
+using org.ElvoMex.Core.Settings;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// A fresh engine per test, with its persistent data in a temporary folder.
+	/// A fresh engine, models and scenes per test, with its persistent data in a temporary folder.
 	/// </summary>
 	public abstract class EngineTest : IDisposable
 	{
@@ -21,11 +23,18 @@ namespace Tests
 			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Dir, "app", "build", "Data"));
 			EngineHost.LogToConsole = false;
 			EngineHost.Reset();
+			Screen.SetResolution(1080, 2400, true);
+			Screen.safeArea = new Rect(0, 0, 1080, 2400);
+			GlobalModel.Current = new SimpleModel();
+			org.ElvoMex.Core.Utils.Settings.Model = new SimpleModel();
+			org.ElvoMex.Core.Utils.Settings.Fsm = null;
+			Scenes.Register();
 		}
 
 		public virtual void Dispose()
 		{
 			EngineHost.Reset();
+			Directory.Delete(Dir, true);
 		}
 
 		protected static void Frames(float seconds, float deltaTime = 0.05f)
@@ -34,15 +43,6 @@ namespace Tests
 				EngineHost.Frame(deltaTime);
 		}
 
-		/// <summary>
-		/// Sets a serialized field, as a scene file does.
-		/// </summary>
-		protected static void Set(object component, string name, object value)
-		{
-			FieldInfo field = null;
-			for (var type = component.GetType(); field == null; type = type.BaseType)
-				field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			field.SetValue(component, value);
-		}
+		protected static string Shown(string name) => HostInput.Find(name)?.GetComponent<TMPro.TMP_Text>()?.text;
 	}
 }

@@ -1,3 +1,4 @@
+using Host;
 using SolreTec.RocketGameMobile._SRC.MobileSystem;
 using SolreTec.RocketGameMobile.Lobby;
 using SolreTec.RocketGameMobile.MobileSystem;
@@ -16,8 +17,8 @@ namespace Tests
 			Screen.safeArea = new Rect(0, 0, 1080, 2300);
 			var top = new GameObject("Top");
 			top.SetActive(false);
-			Set(top.AddComponent<NotchHeightSetterLayoutElement>(), "_additionalHeight", 20f);
-			Set(top.AddComponent<NotchHeightSetterRect>(), "_heightMultiplier", 2f);
+			Scenes.Set(top.AddComponent<NotchHeightSetterLayoutElement>(), ("_additionalHeight", 20f));
+			Scenes.Set(top.AddComponent<NotchHeightSetterRect>(), ("_heightMultiplier", 2f));
 			top.SetActive(true);
 			EngineHost.Frame(0.02f);
 
@@ -33,10 +34,7 @@ namespace Tests
 			var eye = new GameObject("Eye").AddComponent<Button>();
 			var pin = new GameObject("Pin");
 			var hidden = new GameObject("PinHidden");
-			var toggle = panel.AddComponent<MobilePinCodeHideBtn>();
-			Set(toggle, "_playBtn", eye);
-			Set(toggle, "_pinGo", pin);
-			Set(toggle, "_hideGo", hidden);
+			Scenes.Set(panel.AddComponent<MobilePinCodeHideBtn>(), ("_playBtn", eye), ("_pinGo", pin), ("_hideGo", hidden));
 			panel.SetActive(true);
 			EngineHost.Frame(0.02f);
 			Assert.True(pin.activeSelf && !hidden.activeSelf);

@@ -1,7 +1,5 @@
 using org.ElvoMex.Core;
 using org.ElvoMex.Tools;
-using SolreTec.Common.Game.Launcher;
-using SolreTec.Common.GameComponents.Launcher.Tutorial;
 using UnityEngine;
 
 namespace SolreTec.RocketGameMobile

@@ -1,4 +1,5 @@
 using SolreTec.Common.SystemSrc.CommonScenes;
+using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Tools;
 
 namespace SolreTec.Common.SystemSrc.States
