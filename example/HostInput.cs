@@ -56,10 +56,18 @@ namespace Host
 			return TimeSpan.Zero;
 		}
 
-		public static GameObject Find(string name) => EngineHost.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+		/// <summary>
+		/// A visible object by the name the screen shows: "name", or "name#2" for the second of that name.
+		/// </summary>
+		public static GameObject Find(string name)
+		{
+			var parts = name.Split('#');
+			var nth = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+			return EngineHost.Objects.Where(o => o.name == parts[0] && o.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
+		}
 
 		/// <summary>
-		/// Clicks a visible button, or any visible object that takes clicks.
+		/// Clicks a visible button, or the nearest object up the tree that takes clicks.
 		/// </summary>
 		public static bool Touch(string name)
 		{
@@ -75,9 +83,16 @@ namespace Host
 				return true;
 			}
 
-			var handler = go.GetComponent<IPointerClickHandler>();
-			handler?.OnPointerClick(new PointerEventData());
-			return handler != null;
+			for (var t = go.transform; t != null; t = t.parent)
+			{
+				if (t.GetComponent<IPointerClickHandler>() is { } handler)
+				{
+					handler.OnPointerClick(new PointerEventData());
+					return true;
+				}
+			}
+
+			return false;
 		}
 
 		/// <summary>

@@ -25,7 +25,9 @@ namespace Host
 			EngineHost.RegisterScene("Update", Update);
 			EngineHost.RegisterScene("WrongLauncher", () => Build("WrongLauncher", root => root.AddComponent<WrongLauncherMain>()));
 			EngineHost.RegisterScene("Relauncher", () => Build("Relauncher", root => root.AddComponent<Relauncher>()));
-			EngineHost.RegisterScene("Mobile_Lobby", () => Build("Mobile_Lobby", root => { }));
+			EngineHost.RegisterScene("Mobile_Lobby", Lobby);
+			EngineHost.RegisterScene("LauncherPin", LauncherPin);
+			EngineHost.RegisterScene("Disconnect", Disconnect);
 		}
 
 		private static void Launcher() => Build("Launcher", root =>
@@ -34,6 +36,8 @@ namespace Host
 			root.AddComponent<MobileScreenAwakeController>();
 			root.AddComponent<LogSaver>();
 			root.AddComponent<MobileNativeInitializer>();
+			root.AddComponent<MobileLobbyGameClientRegister>();
+			root.AddComponent<MobileDeepLinkReader>();
 			Label(root, "Logo", "Rocket");
 		});
 

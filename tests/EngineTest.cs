@@ -21,7 +21,7 @@ namespace Tests
 		{
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Dir);
 			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Dir, "app", "build", "Data"));
-			EngineHost.LogToConsole = false;
+			EngineHost.LogToConsole = Environment.GetEnvironmentVariable("TEST_LOG") == "1";
 			EngineHost.Reset();
 			Screen.SetResolution(1080, 2400, true);
 			Screen.safeArea = new Rect(0, 0, 1080, 2400);
@@ -34,7 +34,14 @@ namespace Tests
 		public virtual void Dispose()
 		{
 			EngineHost.Reset();
-			Directory.Delete(Dir, true);
+			try
+			{
+				Directory.Delete(Dir, true);
+			}
+			catch (IOException)
+			{
+				// A connection thread may still be writing its last log line.
+			}
 		}
 
 		protected static void Frames(float seconds, float deltaTime = 0.05f)

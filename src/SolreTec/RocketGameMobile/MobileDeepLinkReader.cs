@@ -1,3 +1,5 @@
+using org.ElvoMex.Core.Settings;
+using SolreTec.RocketGameMobile._SRC.MobileLobby;
 using UnityEngine;
 
 namespace SolreTec.RocketGameMobile
@@ -8,5 +10,10 @@ namespace SolreTec.RocketGameMobile
       /// Inspector value; scene data overrides this default.
       /// </summary>
       [SerializeField] private long _setDebugReferId = 1234567890123456;
+
+      private void Awake()
+      {
+         GlobalModel.Set("ReferrerIdDeepLink", DeepLinkUtils.ExtractReferrer(Application.absoluteURL));
+      }
    }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Tools.Lists;
 using ZalmeNo.Internal.Proto.CubeGames;
 using UnityEngine;

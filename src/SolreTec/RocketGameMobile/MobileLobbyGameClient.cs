@@ -4,7 +4,6 @@ using BestHTTP;
 using org.ElvoMex.Core;
 using org.ElvoMex.Tools;
 using org.ElvoMex.Tools.Internal;
-using SolreTec.Common.Game.Launcher;
 using SolreTec.Common.Internal.Client;
 using SolreTec.RocketGameMobile._SRC.MobileLobby.Internal;
 using ZalmeNo.Internal.Proto.CubeGames;

@@ -5,7 +5,7 @@ namespace org.ElvoMex.Core.Internal
 {
 	/// <summary>
 	/// One-shots and loops that count from Restart. Those added while running belong to that run and
-	/// count from the moment they are added.
+	/// count from the moment they are added; those added after a run has ended are dropped.
 	/// </summary>
 	internal class TimerList
 	{
@@ -27,6 +27,8 @@ namespace org.ElvoMex.Core.Internal
 
 		public void Add(Action action, float delay, float interval, bool once)
 		{
+			if (_run > 0 && !_running)
+				return;
 			_timers.Add(new Timer { Action = action, Delay = delay, Interval = interval, Once = once, OfRun = _running, Next = _time + delay });
 		}
 

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Google.Protobuf;
-using org.RvnTools.Core;
-using org.RvnTools.Core.FiniteStateMachine;
-using static org.RvnTools.Core.Settings;
-using org.RvnTools.Tools;
-using org.RvnTools.Tools.Internal;
+using org.ElvoMex.Core;
+using org.ElvoMex.Core.FiniteStateMachine;
+using org.ElvoMex.Core.Settings;
+using org.ElvoMex.Tools;
+using org.ElvoMex.Tools.Internal;
 using SolreTec.Common.Internal.Client;
 using SolreTec.Common.SystemSrc;
 using SolreTec.RocketGameMobile._SRC.MobileLobby;
@@ -123,7 +123,7 @@ namespace SolreTec.RocketGameMobile.Lobby
 		private void Enter()
 		{
 			Model.Set("BalanceChangeMessageText",
-				org.RvnTools.Core.Translation.Text.Get(IsShowAllBalance
+				org.ElvoMex.Core.Translation.Text.Get(IsShowAllBalance
 					? "app.rocket_mobile.lobby.change_balance_message"
 					: "app.rocket_mobile.lobby.change_balance_message_simple"));
 
@@ -255,8 +255,9 @@ namespace SolreTec.RocketGameMobile.Lobby
 				if (res.Device != null && res.Device.Otp != null)
 				{
 					MobileOtp = res.Device.Otp;
-					// The delay keeps the loading window up briefly after the PIN arrives.
-					AddOne(() => Parent.Change("Ready"), 1.5f);
+					// The delay keeps the loading window up briefly after the PIN arrives; with no
+					// referrer known yet a QR code must be scanned first.
+					AddOne(() => Parent.Change(ReferrerUtils.ReferrerId == 0 ? "ScanQrRequiring" : "Ready"), 1.5f);
 				}
 				else
 				{

@@ -1,4 +1,6 @@
-using org.RvnTools.Core;
+using org.ElvoMex.Core;
+using org.ElvoMex.Core.Settings;
+using org.ElvoMex.Core.Utils;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
-using org.RvnTools.Core;
-using org.RvnTools.Core.FiniteStateMachine;
-using org.RvnTools.Core.Model;
+using org.ElvoMex.Core;
+using org.ElvoMex.Core.FiniteStateMachine;
+using org.ElvoMex.Core.Model;
+using org.ElvoMex.Core.Utils;
 using UnityEngine;
 
 namespace SolreTec.RocketGameMobile.Lobby

@@ -87,6 +87,7 @@ namespace SolreTec.RocketGameMobile.Lobby
             // alone.
             if (err is GameTcpException<PStatus> e)
             {
+                ReferrerUtils.HandleReferrerError(e);
                 // An outdated client is sent to the Update scene instead of showing the connecting
                 // message, since retrying cannot succeed.
                 if (e.Message.Contains("client version is too old"))

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Tools.Internal;
-using SolreTec.Common.Scripts.DeepLink;
 using SolreTec.RocketGameMobile.Lobby;
 using TMPro;
 using UnityEngine;

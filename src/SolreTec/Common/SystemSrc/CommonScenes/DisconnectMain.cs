@@ -6,6 +6,7 @@ using org.ElvoMex.Core.Internal;
 using org.ElvoMex.Core.Path;
 using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Core.Translation;
+using org.ElvoMex.Tools;
 using org.ElvoMex.Tools.Internal;
 using SolreTec.Common.Internal.Client;
 using SolreTec.Common.SystemSrc.States;

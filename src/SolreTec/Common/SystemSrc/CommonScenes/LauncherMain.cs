@@ -1,6 +1,7 @@
 using System;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.Path;
+using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Core.Translation;
 using org.ElvoMex.Tools;
 using SolreTec.Common.Internal.Client;

@@ -3,8 +3,6 @@ using System.Text.RegularExpressions;
 using org.ElvoMex.Core;
 using org.ElvoMex.Tools;
 using SolreTec.Common.Internal.Client;
-using SolreTec.Common.Scripts;
-using SolreTec.Common.Scripts.DeepLink;
 using UnityEngine;
 
 namespace SolreTec.RocketGameMobile._SRC.MobileLobby

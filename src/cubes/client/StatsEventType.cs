@@ -1,0 +1,8 @@
+namespace cubes.client
+{
+	public enum StatsEventType
+	{
+		disconnect,
+		reconnect,
+	}
+}
