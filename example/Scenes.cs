@@ -28,6 +28,7 @@ namespace Host
 			EngineHost.RegisterScene("Mobile_Lobby", Lobby);
 			EngineHost.RegisterScene("LauncherPin", LauncherPin);
 			EngineHost.RegisterScene("Disconnect", Disconnect);
+			EngineHost.RegisterScene(Game, RocketGame);
 		}
 
 		private static void Launcher() => Build("Launcher", root =>

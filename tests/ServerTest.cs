@@ -79,6 +79,20 @@ namespace Tests
 		protected static bool Visible(string name) => HostInput.Find(name) != null;
 
 		/// <summary>
+		/// Opens the game from the lobby as a player does, with that much money on referrer 1001.
+		/// </summary>
+		protected string OpenGame(int money = 100)
+		{
+			OpenLobby(1001);
+			var code = Shown("Pin");
+			Command($"cash 1001 {code} {money}");
+			Until(() => HostInput.Find("Play").GetComponent<UnityEngine.UI.Button>().interactable);
+			HostInput.Touch("Play");
+			Until(() => EngineHost.ActiveScene == Scenes.Game && org.ElvoMex.Core.Utils.Settings.Fsm.Current?.StateName == "Ready");
+			return code;
+		}
+
+		/// <summary>
 		/// Opens the lobby with saved referrers and waits for its main window.
 		/// </summary>
 		protected void OpenLobby(long referrer, params long[] known)
@@ -87,6 +101,7 @@ namespace Tests
 			DataSaver.Save(referrer, "ReferrerIdLast");
 			SceneManager.LoadScene("Mobile_Lobby");
 			Until(() => Visible("WindowMain") && Shown("Pin") != "----");
+			Frames(0.2f);
 		}
 	}
 }

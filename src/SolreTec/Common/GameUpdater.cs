@@ -55,8 +55,8 @@ namespace SolreTec.Common
 				_requesting = false;
 				ResponseLastTime = DateTime.Now;
 				GlobalModel.Set("UpdaterMessage", "");
-				OnUpdateBalance(res.Balances);
 				ApplyResponse(res);
+				OnUpdateBalance(res.Balances);
 			}, err =>
 			{
 				_requesting = false;

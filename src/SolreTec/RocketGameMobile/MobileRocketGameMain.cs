@@ -5,10 +5,8 @@ using org.ElvoMex.Core.FiniteStateMachine;
 using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Core.Translation;
 using org.ElvoMex.Tools;
-using SolreTec.Common.GameComponents.Networks;
+using SolreTec.Common;
 using SolreTec.Common.Internal.Client;
-using SolreTec.Common.Network;
-using SolreTec.Common.SingleGames;
 using ZalmeNo.Internal.Proto.CubeGames;
 using UniRx;
 

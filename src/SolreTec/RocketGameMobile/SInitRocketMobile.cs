@@ -1,4 +1,5 @@
 using org.ElvoMex.Core.FiniteStateMachine;
+using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Tools;
 using RocketGame.FsmMain;
 using ZalmeNo.Internal.Proto.CubeGames;

@@ -1,8 +1,9 @@
 using System;
 using System.Linq;
-using static org.RvnTools.Core.Settings;
-using org.RvnTools.Tools;
-using org.RvnTools.Tools.Internal;
+using org.ElvoMex.Core;
+using org.ElvoMex.Core.Settings;
+using org.ElvoMex.Tools;
+using org.ElvoMex.Tools.Internal;
 using Google.Protobuf.Collections;
 using RocketGame;
 using SolreTec.RocketGame.InternalRocket;
@@ -101,7 +102,7 @@ namespace SolreTec.RocketGameMobile.Lobby
 			{
 				balanceData = balances.FirstOrDefault() ?? new PBalance
 				{
-					Currency = Model.GetString("P1Currency", null),
+					Currency = Model.GetString("P1Currency", ""),
 					Place = 1, Referrer = (ulong)GlobalModel.GetLong("ReferrerId", 0L)
 				};
 			}

@@ -1,11 +1,12 @@
 using System;
 using RocketGame.PilotCommon.UI;
-using org.RvnTools.Core;
-using org.RvnTools.Core.Translation;
-using org.RvnTools.Tools;
-using org.RvnTools.Tools.Internal;
+using org.ElvoMex.Core;
+using org.ElvoMex.Core.Settings;
+using org.ElvoMex.Core.Translation;
+using org.ElvoMex.Tools;
+using org.ElvoMex.Tools.Internal;
+using SolreTec.Common;
 using ZalmeNo.Internal.Proto.CubeGames;
-using ZalmeNo.Shared;
 using UnityEngine;
 
 namespace SolreTec.RocketGameMobile.Lobby

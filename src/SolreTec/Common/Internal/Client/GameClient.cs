@@ -32,6 +32,7 @@ namespace SolreTec.Common.Internal.Client
 		private ulong _lastId;
 		private IGameClientHandler _handler;
 		private string _token;
+		private volatile bool _connecting;
 
 		private GameClient()
 		{
@@ -76,17 +77,20 @@ namespace SolreTec.Common.Internal.Client
 			}
 
 			Close(old);
+			_connecting = true;
 			Task.Run(() =>
 			{
 				try
 				{
 					if (!tcp.ConnectAsync(address[0], int.Parse(address[1])).Wait(3000))
 						throw new TimeoutException();
+					_connecting = false;
 					Log.Info($"Connected to {address[0]}:{address[1]}");
 					Read(tcp);
 				}
 				catch (Exception e)
 				{
+					_connecting = false;
 					Log.Warn($"Connection to {address[0]}:{address[1]} failed: {e.GetBaseException().Message}");
 				}
 
@@ -114,7 +118,7 @@ namespace SolreTec.Common.Internal.Client
 
 		/// <summary>
 		/// Sends the request once per subscription. Without a connection it fails with
-		/// DisconnectException, starting a reconnect when asked to.
+		/// DisconnectException, starting a reconnect when asked to and none is under way.
 		/// </summary>
 		public IObservable<PClientResponse> Request(PClientRequest request, TimeSpan? timeout = null, bool reconnect = true)
 		{
@@ -146,7 +150,7 @@ namespace SolreTec.Common.Internal.Client
 			catch (Exception)
 			{
 				Complete(pending.Id, null, new DisconnectException());
-				if (reconnect)
+				if (reconnect && !_connecting)
 					Reconnect();
 				return pending;
 			}

@@ -12,9 +12,8 @@ namespace SolreTec.Common.SystemSrc.States
 		{
 			AddEnter(ShowUpdateMessage);
 			AddExit(ExitThis);
-			// Fallback if the scene has not changed one second in; since the message timer runs
-			// 5000 ms, this path may fire first.
-			AddOne(ReloadSceneError, 1);
+			// Fallback if the scene has not changed one second after the 5000 ms message timer.
+			AddOne(ReloadSceneError, 6);
 		}
 
 		public void ShowUpdateMessage()

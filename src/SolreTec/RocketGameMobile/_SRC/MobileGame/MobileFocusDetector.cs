@@ -2,6 +2,7 @@ using ZalmeNo.Internal.Proto.CubeGames;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Tools;
+using SolreTec.Common;
 using UnityEngine;
 
 namespace SolreTec.RocketGameMobile._SRC.MobileGame
