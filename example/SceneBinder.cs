@@ -5,6 +5,7 @@ using org.ElvoMex.Core.Model;
 using org.ElvoMex.Core.Settings;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -22,6 +23,8 @@ namespace Host
 
 		public void Text(TMP_Text target, string key, bool global = false) =>
 			Bind(key, global, value => target.text = value?.ToString() ?? "");
+
+		public void Interactable(Button target, string key) => Bind(key, false, value => target.interactable = value is true);
 
 		public void Bind(string key, bool global, Action<object> apply)
 		{

@@ -1,8 +1,10 @@
+using org.ElvoMex.Tools.Lists;
 using SolreTec;
 using TMPro;
 using UnityEngine;
+using ZalmeNo.Internal.Proto.CubeGames;
 
-public class JackpotController : MonoBehaviour
+public class JackpotController : MonoBehaviour, IPoolableItem<PEventJackpot>
 {
     [SerializeField] private TMP_Text jackpotText;
     [SerializeField] private TMP_Text jackpotName;
@@ -17,6 +19,10 @@ public class JackpotController : MonoBehaviour
         jackpotName.text = jpName;
         jackpotText.text = GameUtils.FormatValue(value);
     }
+
+    public GameObject GameObject => gameObject;
+
+    public void SetData(PEventJackpot data, int index) => SetValue(data.JackpotName, data.Accumulate);
 
     public void SetActive(bool value)
     {

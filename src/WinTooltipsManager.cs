@@ -8,6 +8,11 @@ public class WinTooltipsManager : MonoBehaviour
     [SerializeField] private TooltipController[] betTooltips;
     [SerializeField] private Vector2[] anchoredPositions;
 
+    private void Awake()
+    {
+        InitPositions();
+    }
+
     /// <summary>
     /// Stores each tooltip's current anchored position as the slot for its index, overwriting
     /// whatever the array held, so it must run while the tooltips are in their default layout.

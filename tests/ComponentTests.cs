@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using FruitSlots._SRC;
 using Host;
 using org.ElvoMex.Core.Model;
 using org.ElvoMex.Core.Settings;
@@ -7,6 +9,7 @@ using SolreTec.RocketGameMobile;
 using SolreTec.RocketGameMobile.Notify;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -68,6 +71,36 @@ namespace Tests
 			Assert.True(GlobalModel.GetBool("MuteBgSound"));
 			HostInput.Touch("Volume");
 			Assert.False(GlobalModel.GetBool("MuteBgSound"));
+		}
+
+		[Fact]
+		public void WinTooltipsTakeTheSlotsTheirCountGives()
+		{
+			var panel = new GameObject("Tooltips");
+			panel.SetActive(false);
+			var tooltips = Enumerable.Range(0, 5).Select(i => Scenes.Child(panel, $"Tooltip{i}").AddComponent<TooltipController>()).ToArray();
+			for (int i = 0; i < 5; i++)
+				tooltips[i].rectTransform.anchoredPosition = new Vector2(0, i * 100);
+			var manager = Scenes.Set(panel.AddComponent<WinTooltipsManager>(), ("betTooltips", tooltips));
+			panel.SetActive(true);
+
+			foreach (var i in new[] { 0, 2, 3 })
+				tooltips[i].gameObject.SetActive(false);
+			manager.UpdateTooltips();
+			Assert.Equal((100f, 400f), (tooltips[1].rectTransform.anchoredPosition.y, tooltips[4].rectTransform.anchoredPosition.y));
+
+			tooltips[1].gameObject.SetActive(false);
+			manager.UpdateTooltips();
+			Assert.Equal(200f, tooltips[4].rectTransform.anchoredPosition.y);
+		}
+
+		[Fact]
+		public void JackpotsBarShowsThePlaceholderWithoutJackpots()
+		{
+			SceneManager.LoadScene(Scenes.Game);
+			Frames(0.3f);
+			Assert.True(Visible("JackpotEmpty"));
+			Assert.False(Visible("JackpotBar"));
 		}
 
 		[Fact]

@@ -50,6 +50,8 @@ namespace Tests
 				EngineHost.Frame(deltaTime);
 		}
 
+		protected static bool Visible(string name) => HostInput.Find(name) != null;
+
 		protected static string Shown(string name) => HostInput.Find(name)?.GetComponent<TMPro.TMP_Text>()?.text;
 	}
 }

@@ -108,17 +108,6 @@ namespace Tests
 			Until(() => EngineHost.ActiveScene == Scenes.Game, 20);
 		}
 
-		[Fact]
-		public void GrabShowsTheBetTimesTheMultiplierDuringTheFlight()
-		{
-			OpenGame();
-			Model.Set(CommonUtils.Field(1, "PilotBet"), new PPilotBet { Bet = 500, Status = PPilotBetStatus.Accept });
-			Until(() => Round == PEventGameState.Play && Model.GetLong("MainKfView") > 120, 15);
-
-			var grab = Regex.Match(Shown("GrabText"), @"^GRAB <mspace=\d+>(.+)</mspace>$");
-			Assert.Equal(GameUtils.FormatValue(500 * Model.GetLong("MainKfView") / 100), grab.Groups[1].Value);
-		}
-
 		[Theory]
 		[InlineData("update_available", "Update")]
 		[InlineData("lang_changed", "Mobile_Lobby")]

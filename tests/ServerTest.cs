@@ -76,8 +76,6 @@ namespace Tests
 
 		protected string DevicePin() => Regex.Match(Command("devices"), @"pin (\d+)").Groups[1].Value;
 
-		protected static bool Visible(string name) => HostInput.Find(name) != null;
-
 		/// <summary>
 		/// Opens the game from the lobby as a player does, with that much money on referrer 1001.
 		/// </summary>

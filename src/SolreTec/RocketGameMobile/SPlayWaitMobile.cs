@@ -2,12 +2,11 @@ using org.ElvoMex.Core;
 using org.ElvoMex.Core.FiniteStateMachine;
 using org.ElvoMex.Core.Path;
 using org.ElvoMex.Core.Settings;
-using org.ElvoMex.Core.Settings.Internal;
+using org.ElvoMex.Core.Utils;
 using org.ElvoMex.Core.Translation;
 using org.ElvoMex.Tools;
 
 using RocketGame.FsmPlayer;
-using RocketGame.RocketEngine;
 
 using SolreTec.Common.Internal.Client;
 using ZalmeNo.Internal.Proto.CubeGames;

@@ -1,0 +1,10 @@
+namespace SolreTec.Common.GameComponents.GameEvent
+{
+	public enum EGameEventType
+	{
+		CashIn,
+		CashOut,
+		Jackpot,
+		FinalBonus,
+	}
+}

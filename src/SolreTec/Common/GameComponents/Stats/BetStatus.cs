@@ -1,0 +1,7 @@
+namespace SolreTec.Common.GameComponents.Stats
+{
+	public enum BetStatus
+	{
+		Win,
+	}
+}
