@@ -29,14 +29,11 @@ namespace Host
 			root.AddComponent<RocketPlayerFsmMobile>();
 			var binder = root.AddComponent<SceneBinder>();
 
-			var loading = Window(root, "LoadingWindow");
-			binder.Active(loading, "LoadingWindow");
+			var loading = Window(root, "LoadingWindow", binder, "LoadingWindow");
 			Label(loading, "Loading", "Waiting for the next round...");
-			var blocked = Window(root, "GameBlockedWindow");
-			binder.Active(blocked, "GameBlockedWindow");
+			var blocked = Window(root, "GameBlockedWindow", binder, "GameBlockedWindow");
 			binder.Text(Label(blocked, "GameBlockedMessage"), "GameBlockedMessage", true);
-			var system = Window(root, "SystemMessageWindow");
-			binder.Active(system, "SystemMessageShow", true);
+			var system = Window(root, "SystemMessageWindow", binder, "SystemMessageShow", true);
 			binder.Text(Label(system, "SystemMessage"), "SystemMessage", true);
 
 			var round = Label(root, "Round");
@@ -49,8 +46,7 @@ namespace Host
 			Jackpots(root);
 			Player(root, binder);
 
-			var grab = Window(root, "Grab");
-			binder.Active(grab, "TextGrabEnable");
+			var grab = Window(root, "Grab", binder, "TextGrabEnable");
 			Set(grab.AddComponent<TextAutoSizer>(), ("_text", Label(grab, "GrabText")));
 			Set(grab.AddComponent<MobileRocketGrab>(), ("_text", grab.GetComponent<TextAutoSizer>()));
 		});

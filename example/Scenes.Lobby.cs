@@ -20,12 +20,10 @@ namespace Host
 			var updater = root.AddComponent<MobileLobbyUpdater>();
 			root.AddComponent<MobileLobbyMain>();
 			var binder = root.AddComponent<SceneBinder>();
-			var loading = Window(root, "LoadingWindow");
-			binder.Active(loading, "LoadingWindow");
+			var loading = Window(root, "LoadingWindow", binder, "LoadingWindow");
 			Label(loading, "Loading", "Loading...");
 
-			var main = Window(root, "WindowMain");
-			binder.Active(main, "WindowMain");
+			var main = Window(root, "WindowMain", binder, "WindowMain");
 			var pin = Label(main, "Pin");
 			binder.Text(pin, "PinCode");
 			Set(main.AddComponent<MobilePinCodeHideBtn>(), ("_playBtn", Button(main, "Eye")), ("_pinGo", pin.gameObject), ("_hideGo", Label(main, "PinHidden", "*****").gameObject));
@@ -39,8 +37,7 @@ namespace Host
 			Child(main, "Volume").AddComponent<MobileVolumeButton>();
 			binder.Active(Label(main, "Muted", "Sound off").gameObject, "MuteBgSound", true);
 
-			var balances = Window(root, "WindowBalances");
-			binder.Active(balances, "WindowBalances");
+			var balances = Window(root, "WindowBalances", binder, "WindowBalances");
 			Button(balances, "BalancesClose", () => Fsm.Invoke("OnBtn", "Close"));
 			var item = new GameObject("BalanceItem");
 			item.SetActive(false);
@@ -49,8 +46,7 @@ namespace Host
 			var list = Child(balances, "BalanceList");
 			Set(list.AddComponent<MobileLobbyBalanceList>(), ("prefab", item.GetComponent<MobileLobbyBalanceItem>()), ("sizeStart", 2), ("parent", list.transform));
 
-			var scan = Window(root, "WindowScanQr");
-			binder.Active(scan, "QRScannerEnable");
+			var scan = Window(root, "WindowScanQr", binder, "QRScannerEnable");
 			var frame = Child(scan, "ScannerFrame");
 			((RectTransform)frame.transform).sizeDelta = new Vector2(900, 900);
 			var permission = Window(scan, "CameraPermissionError");
@@ -60,13 +56,11 @@ namespace Host
 			Button(scan, "OpenSettings", () => Fsm.Invoke("OnBtn", "OpenSettings"));
 			Button(scan, "ScanClose", () => Fsm.Invoke("OnBtn", "Close"));
 
-			var requiring = Window(root, "WindowScanQrRequiring");
-			binder.Active(requiring, "WindowScanQrRequiring");
+			var requiring = Window(root, "WindowScanQrRequiring", binder, "WindowScanQrRequiring");
 			Label(requiring, "ScanRequired", "Scan the QR code of your operator");
 			Button(requiring, "ScanQRRequired", () => Fsm.Invoke("OnBtn", "ScanQR"));
 
-			var message = Window(root, "BalanceChangedMessage");
-			binder.Active(message, "BalanceChangedMessage");
+			var message = Window(root, "BalanceChangedMessage", binder, "BalanceChangedMessage");
 			binder.Text(Label(message, "MessageText"), "BalanceChangeMessageText");
 			Button(message, "MessageOk", () => Fsm.Invoke("OnBtn", "Ok"));
 			Button(message, "MessageClose", () => Fsm.Invoke("OnBtn", "Close"));

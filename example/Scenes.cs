@@ -75,6 +75,16 @@ namespace Host
 			return Child(parent, name, active);
 		}
 
+		/// <summary>
+		/// A window shown while a model field is set.
+		/// </summary>
+		public static GameObject Window(GameObject parent, string name, SceneBinder binder, string key, bool global = false)
+		{
+			var window = Window(parent, name);
+			binder.Active(window, key, global);
+			return window;
+		}
+
 		public static TMP_Text Label(GameObject parent, string name, string text = "")
 		{
 			var label = Child(parent, name).AddComponent<TMP_Text>();

@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Threading;
 using Google.Protobuf;
 using org.ElvoMex.Tools.Internal;
 using SolreTec.Common.Internal.Client;
@@ -31,7 +32,7 @@ namespace Tests
 		public void DisconnectWaitsOutMaintenanceThenGoesToGameSelect()
 		{
 			Command("flag maintenance on Back at five");
-			SceneManager.LoadScene("Disconnect");
+			OpenAfterLauncher("Disconnect");
 			Until(() => Shown("DisconnectMessage") == "Back at five");
 			Command($"approve {DevicePin()}");
 			Frames(12f);
@@ -44,7 +45,7 @@ namespace Tests
 		[Fact]
 		public void DisconnectSendsADeviceWithAPinToLauncherPin()
 		{
-			SceneManager.LoadScene("Disconnect");
+			OpenAfterLauncher("Disconnect");
 			Until(() => EngineHost.ActiveScene == "LauncherPin", 20);
 		}
 
@@ -55,14 +56,14 @@ namespace Tests
 			new PClientRequest { Token = GameClient.Instance.Token }.WriteDelimitedTo(other.GetStream());
 			PClientResponse.Parser.ParseDelimitedFrom(other.GetStream());
 
-			SceneManager.LoadScene("Disconnect");
+			OpenAfterLauncher("Disconnect");
 			Until(() => Shown("DisconnectMessage") == "This device is already connected", 30);
 		}
 
 		[Fact]
 		public void LauncherPinShowsThePinUntilApproved()
 		{
-			SceneManager.LoadScene("LauncherPin");
+			OpenAfterLauncher("LauncherPin");
 			Until(() => Shown("PinCode") is { Length: 4 });
 			Assert.Equal(DevicePin(), Shown("PinCode"));
 
@@ -73,11 +74,28 @@ namespace Tests
 		[Fact]
 		public void LauncherPinTellsOfAnErrorAnswer()
 		{
-			SceneManager.LoadScene("LauncherPin");
+			OpenAfterLauncher("LauncherPin");
 			Until(() => Visible("PinCode"));
 			Command("minversion 9.0.0");
 			Until(() => Visible("SystemMessage") && Shown("Status") == "Connection lost");
 			Assert.False(Visible("PinBorder"));
+		}
+
+		[Fact]
+		public void LauncherPinPingsReconnectFifteenSecondsInAndEveryTwentyAfter()
+		{
+			Server.Stop();
+			Until(() => !GameClient.Instance.Connected);
+			OpenAfterLauncher("LauncherPin");
+			Frames(15.5f);
+			Thread.Sleep(500);
+			Server.Start(Port);
+			Frames(19f);
+			Thread.Sleep(500);
+			Assert.False(GameClient.Instance.Connected);
+
+			Frames(1f);
+			Until(() => Shown("PinCode") is { Length: 4 });
 		}
 
 		[Fact]

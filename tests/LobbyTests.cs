@@ -165,7 +165,6 @@ namespace Tests
 			Until(() => Visible("CameraPermissionError"));
 			HostInput.Touch("ScanClose");
 			Until(() => Visible("WindowMain"));
-			EngineHost.CameraPermission = true;
 		}
 
 		[Fact]

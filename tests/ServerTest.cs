@@ -39,7 +39,8 @@ namespace Tests
 			Port = Server.Start(Port);
 			Cfg.GameCfg.ServerAddress = Cfg.GameCfg.LocalServerAddress = $"127.0.0.1:{Port}";
 			StellarConfig.Instance.ResetFlags();
-			GameClient.Instance.RegisterHandler(MobileLobbyGameClient.Instance);
+			// As a new app: the launcher registers the lobby's handler.
+			GameClient.Instance.RegisterHandler(null);
 			GameClient.Instance.Reconnect();
 			Until(() => GameClient.Instance.Connected);
 		}
@@ -72,6 +73,15 @@ namespace Tests
 			Until(() => clock.Elapsed.TotalSeconds >= seconds, seconds + 1);
 		}
 
+		/// <summary>
+		/// Opens a scene that the app reaches after the launcher, which registered the lobby's handler.
+		/// </summary>
+		protected static void OpenAfterLauncher(string scene)
+		{
+			GameClient.Instance.RegisterHandler(MobileLobbyGameClient.Instance);
+			SceneManager.LoadScene(scene);
+		}
+
 		protected string Command(string line) => Server.Command(line);
 
 		protected string DevicePin() => Regex.Match(Command("devices"), @"pin (\d+)").Groups[1].Value;
@@ -91,13 +101,13 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Opens the lobby with saved referrers and waits for its main window.
+		/// Starts the app with saved referrers and waits for the lobby's main window.
 		/// </summary>
 		protected void OpenLobby(long referrer, params long[] known)
 		{
 			DataSaver.Save(new List<long>(known.Length > 0 ? known : new[] { referrer }), "ReferrerAllIds");
 			DataSaver.Save(referrer, "ReferrerIdLast");
-			SceneManager.LoadScene("Mobile_Lobby");
+			SceneManager.LoadScene("Launcher");
 			Until(() => Visible("WindowMain") && Shown("Pin") != "----");
 			Frames(0.2f);
 		}

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using org.ElvoMex.Core;
+using SolreTec.Common.Internal.Client;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -17,6 +18,7 @@ namespace Tests
 			for (int i = 0; i < 20; i++)
 				File.WriteAllText(Path.Combine(archive, $"LastLog_RocketMobile_2020-01-01_00-00-{i:00}.log"), "");
 			File.WriteAllText(Path.Combine(Dir, "Player-prev.log"), "previous run");
+			GameClient.Instance.RegisterHandler(null);
 
 			SceneManager.LoadScene("Launcher");
 			Frames(2.9f);
@@ -30,6 +32,7 @@ namespace Tests
 			Assert.DoesNotContain(logs, f => f.EndsWith("00-00-00.log"));
 			Assert.Equal("previous run", File.ReadAllText(logs.Last()));
 			Assert.Contains("Permissions granted!", File.ReadAllText(Path.Combine(Dir, "Player.log")));
+			Assert.NotNull(GameClient.Instance.RequestPin());
 		}
 
 		[Theory]

@@ -14,7 +14,7 @@ namespace UnityEngine
 	/// main-thread queue, and a pending scene load. Post(action): queue for the main thread, from any
 	/// thread. RegisterScene(name, build): the builder SceneManager.LoadScene runs. Pause(paused):
 	/// OnApplicationPause(paused) then OnApplicationFocus(!paused). QuitRequested: set by
-	/// Application.Quit. Reset(): empty scene, queue and coroutines, Time at 0 (for tests).
+	/// Application.Quit. Reset(): empty scene, queue and coroutines, Time at 0, the device knobs back (for tests).
 	/// Objects: live objects in creation order. ActiveScene: the loaded scene's name.
 	/// Device knobs: CameraPermission, Cameras, ShowToCamera, AbsoluteURL; LastOpenedUrl records
 	/// Application.OpenURL; StartLog() keeps the previous Player.log as Player-prev.log.
@@ -124,6 +124,9 @@ namespace UnityEngine
 			Time.frameCount = 0;
 			QuitRequested = false;
 			ActiveScene = "";
+			CameraPermission = true;
+			AbsoluteURL = "";
+			ShowToCamera(null, 0, 0);
 		}
 
 		public static void ShowToCamera(Color32[] pixels, int width, int height)
