@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using SolreTec.Common;
 using SolreTec.Common.SystemSrc.CommonScenes;
 using SolreTec.Common.SystemSrc.Tools;
 using SolreTec.RocketGameMobile;
@@ -28,6 +29,11 @@ namespace Host
 			EngineHost.RegisterScene("Mobile_Lobby", Lobby);
 			EngineHost.RegisterScene("LauncherPin", LauncherPin);
 			EngineHost.RegisterScene("Disconnect", Disconnect);
+			EngineHost.RegisterScene(CommonUtils.SceneSelectGameLoad, () => Build(CommonUtils.SceneSelectGameLoad, root =>
+			{
+				root.AddComponent<SelectGameLoadMain>();
+				Label(root, "Loading", "Loading...");
+			}));
 			EngineHost.RegisterScene(Game, RocketGame);
 		}
 

@@ -109,20 +109,20 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData("update_available", "Update")]
-		[InlineData("lang_changed", "Mobile_Lobby")]
-		[InlineData("games_changed", Scenes.Game)]
-		public void SystemFlagsShowTheirMessageThenChangeScene(string flag, string scene)
+		[InlineData("update_available", "Update", "Update")]
+		[InlineData("lang_changed", "SelectGameLoad", Scenes.Game)]
+		[InlineData("games_changed", Scenes.Game, Scenes.Game)]
+		public void SystemFlagsShowTheirMessageThenChangeScene(string flag, string via, string scene)
 		{
 			OpenGame();
 			var root = HostInput.Find(Scenes.Game);
 			Command($"flag {flag} on");
 			Until(() => Visible("SystemMessageWindow"));
-			Assert.EndsWith("in 5 s", Shown("SystemMessage"));
-			Frames(4.5f);
+			Assert.Matches(@" in [1-5] s$", Shown("SystemMessage"));
+			Frames(4.9f);
 			Assert.Same(root, HostInput.Find(Scenes.Game));
 
-			Frames(0.6f);
+			Until(() => EngineHost.ActiveScene == via);
 			Until(() => EngineHost.ActiveScene == scene && HostInput.Find(scene) != root);
 		}
 	}

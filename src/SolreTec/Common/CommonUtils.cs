@@ -5,9 +5,9 @@ namespace SolreTec.Common
 	public static class CommonUtils
 	{
 		/// <summary>
-		/// The game select scene: the lobby.
+		/// The game select loader, which leads on to the saved scene or the lobby.
 		/// </summary>
-		public const string SceneSelectGameLoad = "Mobile_Lobby";
+		public const string SceneSelectGameLoad = "SelectGameLoad";
 
 		/// <summary>
 		/// A player's model key: Field(1, "Bet") is "P1Bet".
