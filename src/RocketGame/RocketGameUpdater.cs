@@ -36,7 +36,9 @@ namespace RocketGame
 
 			Model.Set("State", pilot.State);
 			Model.Set("MainKfView", (long)pilot.State.Value);
-			Model.Set("Jackpots", pilot.Jackpots.ToList());
+			// The jackpots bar is rebuilt only when a jackpot changed.
+			if (!pilot.Jackpots.SequenceEqual(Model.Get("Jackpots", new List<PEventJackpot>())))
+				Model.Set("Jackpots", pilot.Jackpots.ToList());
 			Model.Set("PilotPlayerBets", pilot.Bets.ToList());
 			foreach (var pilotEvent in pilot.Events)
 				Model.EventManager.Invoke("OnPilotEvent", pilotEvent);

@@ -54,7 +54,8 @@ namespace SolreTec.Common
 			{
 				_requesting = false;
 				ResponseLastTime = DateTime.Now;
-				GlobalModel.Set("UpdaterMessage", "");
+				if (!string.IsNullOrEmpty(GlobalModel.GetString("UpdaterMessage")))
+					GlobalModel.Set("UpdaterMessage", "");
 				ApplyResponse(res);
 				OnUpdateBalance(res.Balances);
 			}, err =>

@@ -31,7 +31,7 @@ namespace SolreTec.Common.SystemSrc
 			foreach (var (key, field) in Flags)
 			{
 				var isOn = on.TryGetValue(key, out var message);
-				if (isOn)
+				if (isOn && GlobalModel.GetString(field + "Message") != message)
 					GlobalModel.Set(field + "Message", message);
 				if (isOn == _serverFlags.Contains(key))
 					continue;
