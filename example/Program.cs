@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 namespace Host
 {
 	/// <summary>
-	/// Runs the game in real time: Host [scene] [--link url] [--log]. Reads touches and device events
+	/// Runs the game in real time: Host [scene] [--link url] [--install-referrer text] [--log]. Reads touches and device events
 	/// from standard input and prints what the screen shows; the game's log goes to Player.log (and
 	/// to the console with --log).
 	/// </summary>
@@ -24,6 +24,8 @@ namespace Host
 					EngineHost.LogToConsole = true;
 				else if (args[i] == "--link" && i + 1 < args.Length)
 					EngineHost.AbsoluteURL = args[++i];
+				else if (args[i] == "--install-referrer" && i + 1 < args.Length)
+					EngineHost.InstallReferrer = args[++i];
 				else
 					scene = args[i];
 			}

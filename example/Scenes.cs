@@ -45,6 +45,7 @@ namespace Host
 			root.AddComponent<MobileNativeInitializer>();
 			root.AddComponent<MobileLobbyGameClientRegister>();
 			root.AddComponent<MobileDeepLinkReader>();
+			root.AddComponent<InstallReferrerManager>();
 			Label(root, "Logo", "Rocket");
 		});
 

@@ -1,4 +1,6 @@
-// Stand-in for the Unity plug-ins Easy QRCode, VoxelBusters PermissionsKit, OneSignal, MEC and BestHTTP.
+// Stand-in for the Unity plug-ins Easy QRCode, VoxelBusters PermissionsKit, OneSignal, MEC and BestHTTP,
+// and for the store's install-referrer service.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -58,6 +60,7 @@ namespace VoxelBusters.PermissionsKit
 	public class PermissionRequest
 	{
 		internal readonly List<Permission> permissions = new List<Permission>();
+		internal bool showSettings;
 
 		public class Builder
 		{
@@ -70,19 +73,43 @@ namespace VoxelBusters.PermissionsKit
 			}
 
 			public Builder SetPurposeDescription(string description) => this;
-			public Builder ShowApplicationSettingsIfDeniedOrRestricted(bool show) => this;
+
+			public Builder ShowApplicationSettingsIfDeniedOrRestricted(bool show)
+			{
+				request.showSettings = show;
+				return this;
+			}
+
 			public PermissionRequest Build() => request;
 		}
 	}
 
 	// Answers at once from the device stand-in: the camera as EngineHost.CameraPermission, the rest granted.
+	// Denied with ShowApplicationSettingsIfDeniedOrRestricted, it opens the app's settings page and the app
+	// goes to the background until the host resumes it.
 	public static class PermissionsKit
 	{
 		public static void Request(PermissionRequest request, EventCallback<PermissionRequestResult> callback)
 		{
 			var denied = request.permissions.Where(p => p == Permission.USE_CAMERA && !EngineHost.CameraPermission).ToList();
 			callback?.Invoke(new PermissionRequestResult(denied.Count == 0), denied.Count == 0 ? null : new Error("Permissions denied: " + string.Join(", ", denied)));
+			if (denied.Count > 0 && request.showSettings)
+			{
+				Application.OpenURL("app-settings:");
+				Console.WriteLine("The app's settings page is open; the app is in the background.");
+				EngineHost.Pause(true);
+			}
 		}
+	}
+}
+
+// Stand-in for the store's install-referrer service: the referrer text handed over at install, which
+// is the host's --install-referrer option (EngineHost.InstallReferrer), "" without it.
+namespace InstallReferrer
+{
+	public static class InstallReferrerClient
+	{
+		public static string GetReferrer() => EngineHost.InstallReferrer;
 	}
 }
 

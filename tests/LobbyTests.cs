@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Host;
+using org.ElvoMex.Core.Model;
 using org.ElvoMex.Core.Settings;
 using org.ElvoMex.Tools.Internal;
 using SolreTec.Common.Internal.Client;
@@ -17,11 +18,28 @@ namespace Tests
 		public void DeepLinkReferrerIsUsedOnTheFirstLobbyStart()
 		{
 			EngineHost.AbsoluteURL = "rocket://open?referrer=1002";
+			EngineHost.InstallReferrer = "referrer=1001";
 			SceneManager.LoadScene("Launcher");
 			Until(() => Visible("WindowMain"));
 
 			Assert.Equal("1002", Shown("Referrer"));
 			Assert.Equal("0.00 USD", Shown("Balance"));
+		}
+
+		[Fact]
+		public void InstallReferrerFillsOnlyAnEmptyReferrer()
+		{
+			EngineHost.InstallReferrer = "utm_source=store&referrer=1002";
+			SceneManager.LoadScene("Launcher");
+			Until(() => Visible("WindowMain"));
+			Assert.Equal("1002", Shown("Referrer"));
+
+			// Started again: the saved referrer wins.
+			GlobalModel.Current = new SimpleModel();
+			EngineHost.InstallReferrer = "referrer=1001";
+			SceneManager.LoadScene("Launcher");
+			Until(() => Visible("WindowMain"));
+			Assert.Equal("1002", Shown("Referrer"));
 		}
 
 		[Fact]
@@ -151,7 +169,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void QrCodeWithoutAReferrerChangesNothingAndCloseGoesBack()
+		public void QrCodeWithoutAReferrerChangesNothingAndDeniedCameraOpensTheSettings()
 		{
 			OpenLobby(1001);
 			HostInput.Touch("ScanQR");
@@ -163,6 +181,11 @@ namespace Tests
 			EngineHost.CameraPermission = false;
 			HostInput.Touch("ScanQR");
 			Until(() => Visible("CameraPermissionError"));
+			HostInput.Touch("OpenSettings");
+			Assert.Equal("app-settings:", EngineHost.LastOpenedUrl);
+			EngineHost.CameraPermission = true;
+			EngineHost.Pause(false);
+			Until(() => !Visible("CameraPermissionError"));
 			HostInput.Touch("ScanClose");
 			Until(() => Visible("WindowMain"));
 		}

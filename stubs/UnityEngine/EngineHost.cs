@@ -16,7 +16,7 @@ namespace UnityEngine
 	/// OnApplicationPause(paused) then OnApplicationFocus(!paused). QuitRequested: set by
 	/// Application.Quit. Reset(): empty scene, queue and coroutines, Time at 0, the device knobs back (for tests).
 	/// Objects: live objects in creation order. ActiveScene: the loaded scene's name.
-	/// Device knobs: CameraPermission, Cameras, ShowToCamera, AbsoluteURL; LastOpenedUrl records
+	/// Device knobs: CameraPermission, Cameras, ShowToCamera, AbsoluteURL, InstallReferrer; LastOpenedUrl records
 	/// Application.OpenURL; StartLog() keeps the previous Player.log as Player-prev.log.
 	/// </summary>
 	public static class EngineHost
@@ -35,6 +35,7 @@ namespace UnityEngine
 		public static bool CameraPermission = true;
 		public static WebCamDevice[] Cameras = { new WebCamDevice { name = "back", isFrontFacing = false, availableResolutions = new[] { new Resolution { width = 640, height = 480 } } } };
 		public static string AbsoluteURL = "";
+		public static string InstallReferrer = "";
 		public static string LastOpenedUrl;
 		public static bool LogToConsole = true;
 
@@ -126,6 +127,7 @@ namespace UnityEngine
 			ActiveScene = "";
 			CameraPermission = true;
 			AbsoluteURL = "";
+			InstallReferrer = "";
 			ShowToCamera(null, 0, 0);
 		}
 

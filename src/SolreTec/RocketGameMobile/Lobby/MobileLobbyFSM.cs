@@ -13,6 +13,7 @@ using ZalmeNo.Internal.Proto.CubeGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
+using VoxelBusters.PermissionsKit;
 
 namespace SolreTec.RocketGameMobile.Lobby
 {
@@ -473,6 +474,11 @@ namespace SolreTec.RocketGameMobile.Lobby
 
 		private void OpenAppSettings()
 		{
+			PermissionsKit.Request(new PermissionRequest.Builder()
+					.AddPermission(Permission.USE_CAMERA)
+					.ShowApplicationSettingsIfDeniedOrRestricted(true)
+					.Build(),
+				(result, error) => Log.Info($"Camera authorized={result.Authorized(true)} {error}"));
 		}
 	}
 
