@@ -146,6 +146,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TakeOfABetTheServerDoesNotKnowGivesUpAfterFiveSecondsEachTime()
+		{
+			Data.Growth = 0.0001;
+			OpenGame(20);
+			Until(() => Player == "Wait" && Model.Get<PPilotState>("State")?.GameState == PEventGameState.Play, 20);
+			Model.Set("P1PilotBet", new PPilotBet { Id = 999, Place = 1, Status = PPilotBetStatus.Accept });
+			for (int visit = 1; visit <= 2; visit++)
+			{
+				var start = Time.time;
+				Model.Get<FSM>("player_1_fsm").Change("TakeWait");
+				UntilPlayer("Wait");
+				Assert.InRange(Time.time - start, 5f, 6f);
+			}
+		}
+
+		[Fact]
 		public void GrabShowsTheBetTimesTheMultiplierDuringTheFlight()
 		{
 			OpenGame(20);

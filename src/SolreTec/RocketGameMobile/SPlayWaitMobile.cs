@@ -298,11 +298,11 @@ namespace SolreTec.RocketGameMobile
 
 		public void Enter()
 		{
-			// No return follows the change, so TakeBet still runs afterwards.
 			if(PilotBet == null)
             {
 				Log.Error("Current BET IS NULL!");
 				Parent.Change("Play");
+				return;
 			}
 
 			_takeConfirmed = false;
@@ -401,7 +401,7 @@ namespace SolreTec.RocketGameMobile
 							// plays.
 							if (!(_path?.IsPlaying ?? false))
 							{
-								_path ??= CPath.Create().Wait(5f).Action(() =>
+								_path = CPath.Create().Wait(5f).Action(() =>
 								{
 									OnDisconnect();
 									Parent.Change(ReturnStateAfterTake());

@@ -177,7 +177,7 @@ namespace SolreTec.RocketGameMobile.Lobby
                     Fsm.Invoke("OnReferrerChanged", (long) gameEvent.ReferrerChanged.Referrer);
                 }
             }
-            else if (gameEvent.Balance != null)
+            if (gameEvent.Balance != null)
             {
                 // Deltas for other referrers are dropped, so only the shown account raises
                 // notices.

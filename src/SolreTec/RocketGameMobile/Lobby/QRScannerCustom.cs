@@ -56,7 +56,7 @@ namespace SolreTec.RocketGameMobile.Lobby
 			Application.targetFrameRate = Saved_targetFrameRate;
 
 			// Stop the video stream
-			if (VideoStream != null && VideoStream.isPlaying)
+			if (VideoStream != null)
 			{
 				VideoStream.Stop();
 			}
@@ -536,6 +536,8 @@ namespace SolreTec.RocketGameMobile.Lobby
 
 			// Get available resolutions
 			Resolution[] resolutions = cameraDevice.availableResolutions;
+			if (VideoStream != null)
+				Destroy(VideoStream);
 			if (resolutions != null && resolutions.Length > 0)
 			{
 				// Determine the best resolution based on the chosen mode
@@ -658,8 +660,9 @@ namespace SolreTec.RocketGameMobile.Lobby
 							
 							float resolutionPixels = res.width * res.height;
 							
-							// Choose resolution with better aspect ratio match and lower resolution (better performance)
-							if (aspectDiff <= bestMatchScore && resolutionPixels < bestResolutionDiff)
+							// Choose resolution with better aspect ratio match, or similar ratio with lower resolution (better performance)
+							if (aspectDiff < bestMatchScore ||
+								(Mathf.Approximately(aspectDiff, bestMatchScore) && resolutionPixels < bestResolutionDiff))
 							{
 								bestMatchScore = aspectDiff;
 								bestResolutionDiff = resolutionPixels;
@@ -752,9 +755,10 @@ namespace SolreTec.RocketGameMobile.Lobby
 			StopAllCoroutines();
 			
 			// Stop and clean up the current video stream
-			if (VideoStream != null && VideoStream.isPlaying)
+			if (VideoStream != null)
 			{
 				VideoStream.Stop();
+				Destroy(VideoStream);
 				VideoStream = null;
 			}
 			

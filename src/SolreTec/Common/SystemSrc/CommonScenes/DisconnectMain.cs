@@ -138,7 +138,7 @@ namespace SolreTec.Common.SystemSrc.CommonScenes
 			else if (GlobalModel.GetBool("Maintenance"))
 				GlobalModel.Set("DisconnectMessage", GlobalModel.GetString("MaintenanceMessage"));
 			else
-				GlobalModel.Set("DisconnectMessage", _duplicateCount >= 2 ? Text.Get(Text.Get("app.error.duplicate")) : GlobalModel.GetString("UpdaterMessage"));
+				GlobalModel.Set("DisconnectMessage", _duplicateCount >= 2 ? Text.Get("app.error.duplicate") : GlobalModel.GetString("UpdaterMessage"));
 		}
 
 		private void RetryRequest()
