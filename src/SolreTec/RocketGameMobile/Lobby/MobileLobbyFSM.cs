@@ -285,7 +285,7 @@ namespace SolreTec.RocketGameMobile.Lobby
 		/// <summary>
 		/// A PIN with less than this much life left is replaced rather than reused.
 		/// </summary>
-		private const long TimeMlsForNewSpin = 20000; // 20 sec
+		private const long TimeMlsForNewPin = 20000; // 20 sec
 
 		public override string StateName => "Ready";
 
@@ -358,7 +358,7 @@ namespace SolreTec.RocketGameMobile.Lobby
 			// ExpiresAt is Unix milliseconds; e.g. expiry 1,000,015,000 at now 1,000,000,000
 			// leaves 15,000 ms, under 20,000, so a new PIN is requested.
 			if (MobileOtp == null ||
-				MobileOtp.ExpiresAt - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() < TimeMlsForNewSpin)
+				MobileOtp.ExpiresAt - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() < TimeMlsForNewPin)
 			{
 				RequestNewPin();
 				return;
