@@ -77,7 +77,7 @@ namespace SolreTec.RocketGameMobile
 		public RocketPlayerMobile()
 		{
 			AddAwake(AwakeThis);
-			AddStart(_StartThis);
+			AddStart(StartThis);
 			AddDestroy(UnBind);
 		}
 		
@@ -93,7 +93,7 @@ namespace SolreTec.RocketGameMobile
 			OnPlayerStatusChanged();
 		}
 
-		protected void _StartThis()
+		protected void StartThis()
 		{
 			// Bind before the initial reads so a change between them is not lost.
 			Bind();
@@ -236,17 +236,16 @@ namespace SolreTec.RocketGameMobile
 
 		private void OnPilotBetChanged()
 		{
-			var bIgameBet = Model.Get<PPilotBet>(CommonUtils.Field(Index, "PilotBet"));
-			if (bIgameBet != null)
+			var bet = PilotBet;
+			if (bet != null)
 			{
-				Log.Info($"ui player {Index} BET={bIgameBet}");
+				Log.Info($"ui player {Index} BET={bet}");
 			}
 		}
 
 		private void OnBetChanged()
 		{
-			var betStr = GameUtils.GetFormattedValueString(Bet, Currency);
-			tBet.text = betStr;
+			tBet.text = GameUtils.GetFormattedValueString(Bet, Currency);
 		}
 
 		private void OnBetAnim()

@@ -45,8 +45,7 @@ namespace SolreTec.RocketGameMobile.Lobby
 
 		private void OnGamePlayBtnEnableChanged()
 		{
-			var playable = Model.GetBool("GamePlayBtnEnable", false);
-			_playBtn.interactable = playable;
+			_playBtn.interactable = Model.GetBool("GamePlayBtnEnable", false);
 		}
 	}
 }

@@ -165,9 +165,8 @@ namespace SolreTec.RocketGameMobile.Lobby
 		/// </summary>
 		private bool CheckCameraPermission(bool p_enableError = true)
 		{
-			var authorizationStatus = true;
 			// Check if user has granted permission
-			authorizationStatus = Application.HasUserAuthorization(UserAuthorization.WebCam);
+			var authorizationStatus = Application.HasUserAuthorization(UserAuthorization.WebCam);
 
 			if (p_enableError)
 			{
